@@ -1,7 +1,6 @@
 using Celeste.Mod.SkinModHelper;
 using Celeste.Mod.SkinModHelper.Module;
 using Microsoft.Xna.Framework;
-using MonoMod.Cil;
 using MonoMod.RuntimeDetour;
 using System;
 using System.Reflection;
@@ -65,10 +64,8 @@ namespace Celeste.Mod.EvvaFen
             // only while the setting is on and this skin is selected.
             if (mode < 0 && EvvaFenModule.Settings.OnlyDisplayOnSelf && SkinModHelperModule.Settings.SelectedSkinMod == EvvaFenModule.SKINNAME)
             {
-                // Clears bit 0 of the mode before matching. The sign bit stays set, so the mode
-                // then matches none of the listed values unless one of them is itself negative,
-                // and gfxType stays empty.
-                mode &= (PlayerSpriteMode)(int.MaxValue - 1);
+                // Clears the sign bit, so the mode matches its listed value.
+                mode &= (PlayerSpriteMode)int.MaxValue;
                 string gfxType = "";
                 if (mode == PlayerSpriteMode.Madeline)
                 {
