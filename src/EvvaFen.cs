@@ -42,7 +42,7 @@ namespace Celeste.Mod.EvvaFen
             playerSpriteCtorHook.Dispose();
         }
 
-        private Monocle.Sprite onSpriteBankCreateOnHook(global::System.Func<EverestModule, global::On.Monocle.SpriteBank.orig_CreateOn, global::Monocle.SpriteBank, global::Monocle.Sprite, string, global::Monocle.Sprite> orig, SkinModHelperModule self, global::On.Monocle.SpriteBank.orig_CreateOn _orig, Monocle.SpriteBank _self, Monocle.Sprite sprite, string id)
+        private Monocle.Sprite onSpriteBankCreateOnHook(Func<EverestModule, On.Monocle.SpriteBank.orig_CreateOn, Monocle.SpriteBank, Monocle.Sprite, string, Monocle.Sprite> orig, SkinModHelperModule self, On.Monocle.SpriteBank.orig_CreateOn _orig, Monocle.SpriteBank _self, Monocle.Sprite sprite, string id)
         {
             if (id.StartsWith(EvvaFenModule.PREFIX) && EvvaFenModule.Settings.OnlyDisplayOnSelf && SkinModHelperModule.Settings.SelectedSkinMod == EvvaFenModule.SKINNAME)
             {
@@ -57,7 +57,7 @@ namespace Celeste.Mod.EvvaFen
             return orig(self, _orig, _self, sprite, id);
         }
 
-        private void onPlayerSpriteCtor(global::System.Action<PlayerSprite, PlayerSpriteMode> orig, PlayerSprite self, PlayerSpriteMode mode)
+        private void onPlayerSpriteCtor(Action<PlayerSprite, PlayerSpriteMode> orig, PlayerSprite self, PlayerSpriteMode mode)
         {
             orig(self, mode);
             // Negative modes have the sign bit set; only those get the prefixed sprite set, and
@@ -124,7 +124,7 @@ namespace Celeste.Mod.EvvaFen
         public override void Load()
         {
             Logger.SetLogLevel(NAME, LogLevel.Info);
-            controller = new EvvaFenController(global::Celeste.Celeste.Instance);
+            controller = new EvvaFenController(Celeste.Instance);
         }
 
         public override void LoadContent(bool firstLoad)
